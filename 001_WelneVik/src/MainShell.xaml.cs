@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace WelneVik
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MainShell : ContentPage
+    {
+        /// <summary>
+        /// Loads the page from its XAML; only a centred welcome label.
+        /// </summary>
+        public MainShell()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using SQLite;
+
+namespace WelneVik.Library.Models {
+    /// <summary>
+    /// A secondary option linked to its primary through the primary's RootCauseId, not its row id.
+    /// </summary>
+    public class root_cause_secondary : base_database_model {
+        public string RootCauseTitle { get; set; }
+        public int RootCauseId { get; set; }
+        public int RootCausePrimaryId { get; set; }
+
+        public root_cause_secondary() {
+            RootCauseTitle = "";
+            RootCauseId = 0;
+            RootCausePrimaryId = 0;
+        }
+
+        /// <summary>
+        /// Matches on RootCauseId; throws for null or other types.
+        /// </summary>
+        public override bool Equals(object obj) {
+            var item = (root_cause_secondary)obj;
+
+            return RootCauseId == item.RootCauseId;
+        }
+    }
+}
