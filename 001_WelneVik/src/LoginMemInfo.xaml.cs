@@ -1,5 +1,4 @@
-using WelneVik.Helpers;
-using WelneVik.Library.AppSettings;
+using static WelneVik.Library.AppSettings;
 using WelneVik.Library.Helpers;
 using WelneVik.Library.Models;
 using System;
@@ -44,20 +43,20 @@ namespace WelneVik
             MResult loginResult = await UserManager.CheckMemInfo(model.MemInfo);
             switch (loginResult.status)
             {
-                case MResultStatus.Success:
+                case MResultStatus.SUCCESS:
                     {
                         // The signed-in flag is set before Save so the flag is stored with the
                         // other settings.
                         Settings.logged_in = true;
                      
-                        Settings.Settings.Save();
+                        Settings.Save();
                         // Replacing MainPage instead of pushing leaves no back navigation to this
                         // page.
                         App.Current.MainPage = new LoginSetPin();
                         break;
                     }
                 default:
-                    if (loginResult.status == MResultStatus.LostConnection)
+                    if (loginResult.status == MResultStatus.NOCONNECTION)
                     {
                         model.ErrorMessage = "Connection Error";
                     }

@@ -40,12 +40,12 @@ namespace WelneVik
             MResult res = await UserManager.CheckPasswordAsync(model.Password);
             switch(res.status)
             {
-                case MResultStatus.Success:
+                case MResultStatus.SUCCESS:
                     // Success swaps the whole root page, so the IsLoading reset below only affects
                     // a page no longer shown.
                     Application.Current.MainPage = new LoginMemInfo();
                     break;
-                case MResultStatus.ConnectionError:
+                case MResultStatus.NOCONNECTION:
                     model.ErrorMessage = "Connection Error";
                     break;
                 default:

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using WelneVik.Library.Models;
 using WelneVik.Library.Helpers;
-using WelneVik.Library.AppSettings;
+using static WelneVik.Library.AppSettings;
 
 namespace WelneVik
 {
@@ -46,13 +46,13 @@ namespace WelneVik
 
       switch (result.status)
       {
-        case MResultStatus.Success:
+        case MResultStatus.SUCCESS:
           Application.Current.MainPage = new LoginPassword();
           break;
-        case MResultStatus.NoConnection:
+        case MResultStatus.NOCONNECTION:
           model.ErrorMessage = "Connection Error";
           break;
-        case MResultStatus.ApplicationError:
+        case MResultStatus.ERROR:
         default:
           // Application errors and any unlisted status show the server's data as the message; a
           // null data would throw here.

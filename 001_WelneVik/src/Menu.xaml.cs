@@ -142,7 +142,7 @@ namespace WelneVik
             if(Master.CurrentAudit.Template != null)
             {
                 // New audits get no section or observation entries, only "Audit Creation".
-                if(Master.CurrentAudit.Status != AuditStatus.New)
+                if(Master.CurrentAudit.Status != AuditStatus.NotStarted)
                 {
                     foreach (section section in Master.CurrentAudit.Template.Sections)
                     {
@@ -163,7 +163,7 @@ namespace WelneVik
                     model.ShowObs = true;
                 }
 
-                if (Master.CurrentAudit.Status == AuditStatus.Completed)
+                if (Master.CurrentAudit.Status == AuditStatus.Unsubmitted)
                 {                  
                     model.ShowOverview = true;
                 }

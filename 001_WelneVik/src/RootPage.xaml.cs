@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using WelneVik.Library;
 using WelneVik.Library.Models;
 using WelneVik.Library.Helpers;
-using WelneVik.Library.Extension;
 using WelneVik.ViewModels;
 using WelneVik.Views;
 
@@ -74,7 +73,7 @@ namespace WelneVik
 
                 // Expired session ends the flow: personal data is cleared and the whole app is
                 // replaced by the login page.
-                if (result.status == MResultStatus.session_out_of_date)
+                if (result.status == MResultStatus.UNAUTHORISED)
                 {
                     await this.DisplayAlert("Session Expired", "You do not have authorisation to view this data. Please log in again.", "OK");
                     AppSettings.Settings.ClearPersonalData();
@@ -82,7 +81,7 @@ namespace WelneVik
                     return;
                 }
 
-				if (result.status == MResultStatus.success)
+				if (result.status == MResultStatus.SUCCESS)
 				{
 					// The stored configuration is deleted before being replaced, so only the
 					// latest settings persist.

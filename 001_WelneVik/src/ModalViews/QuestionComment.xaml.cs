@@ -1,10 +1,4 @@
 using System;
-using Android.App;
-using Android.Content;
-using Android.OS;
-using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 using WelneVik.Library.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

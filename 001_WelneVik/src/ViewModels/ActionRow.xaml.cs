@@ -25,7 +25,7 @@ namespace WelneVik.ViewModels
             is_overview = IsOverview;
         }
 
-        private void OnTapped(object sender, TappedEventArgs e)
+        private void OnTapped(object sender, System.EventArgs e)
         {
             if (!is_overview)
             {

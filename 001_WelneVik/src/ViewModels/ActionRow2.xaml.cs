@@ -31,7 +31,7 @@ namespace WelneVik.ViewModels
         /// Any other item type is ignored. PushModalAsync is not awaited, so quick double taps can
         /// open two editors.
         /// </summary>
-        private void OnTapped(object sender, TappedEventArgs e)
+        private void OnTapped(object sender, System.EventArgs e)
         {
             if (Item is root_cause) 
             {

@@ -112,7 +112,7 @@ namespace WelneVik.Views
             }
 
             // Set the status to opened.
-            CurrentAudit.Status = AuditStatus.OPENED;
+            CurrentAudit.Status = AuditStatus.Incomplete;
             // Saved after the status is set to opened, so the stored audit already carries that
             // status before the open_audit message is sent and the first section (index 0) is
             // pushed.

@@ -5,8 +5,6 @@ using WelneVik.Library.Helpers;
 using WelneVik.Library.Models;
 using WelneVik.Models;
 using Plugin.Media;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -80,19 +78,19 @@ namespace WelneVik.Views
 
                 if (A.planned)
                 {
-                    if (A.Status != AuditStatus.Submitted)
+                    if (A.Status != AuditStatus.Unsubmitted)
                     {
                         // The action-sheet labels are matched below as literal strings, so any
                         // change to them must be made in both places. "Go to Report" is only
                         // offered for submitted audits.
                         result = await DisplayActionSheet("Please select an option", "", null, new string[] {
-                            A.Status == AuditStatus.Unstarted ? "Start Audit" : "Continue Audit",
+                            A.Status == AuditStatus.NotStarted ? "Start Audit" : "Continue Audit",
                             "Cancel"});
                     }
                     else
                     {
                         result = await DisplayActionSheet("Please select an option", "", null, new string[] {
-                        A.Status == AuditStatus.Unstarted ? "Start Audit" : "Continue Audit",
+                        A.Status == AuditStatus.NotStarted ? "Start Audit" : "Continue Audit",
                         "Go to Report",
                         "Cancel"});
                     }
@@ -100,17 +98,17 @@ namespace WelneVik.Views
                 }
                 else
                 {
-                    if (A.Status != AuditStatus.Submitted)
+                    if (A.Status != AuditStatus.Unsubmitted)
                     {
                         result = await DisplayActionSheet("Please select an option", "", null, new string[] {
-                        A.Status == AuditStatus.Unstarted ? "Start Audit" : "Continue Audit",
+                        A.Status == AuditStatus.NotStarted ? "Start Audit" : "Continue Audit",
                         "Delete Audit",
                         "Cancel"});
                     }
                     else
                     {
                         result = await DisplayActionSheet("Please select an option", "", null, new string[] {
-                        A.Status == AuditStatus.Unstarted ? "Start Audit" : "Continue Audit",
+                        A.Status == AuditStatus.NotStarted ? "Start Audit" : "Continue Audit",
                         "Go to Report",
                         "Delete Audit",
                         "Cancel"});
@@ -183,7 +181,7 @@ namespace WelneVik.Views
 
             PlannedAuditListItem pA = new PlannedAuditListItem();
             pA.Heading = "Pending";
-            pA.AddRange(AppSettings.Database.Table<audit>().Where(e => e.Status == AuditStatus.Unstarted && 
+            pA.AddRange(AppSettings.Database.Table<audit>().Where(e => e.Status == AuditStatus.NotStarted && 
             e.AccountId == AppSettings.Settings.accountId));
 
             // Empty groups are left out, so no header appears without rows. Each count is still
@@ -208,7 +206,7 @@ namespace WelneVik.Views
 
             PlannedAuditListItem sA = new PlannedAuditListItem();
             sA.Heading = "Unsubmitted";
-            sA.AddRange(AppSettings.Database.Table<audit>().Where(e => e.Status == AuditStatus.Submitted && e.AccountId == AppSettings.Settings.accountId));
+            sA.AddRange(AppSettings.Database.Table<audit>().Where(e => e.Status == AuditStatus.Unsubmitted && e.AccountId == AppSettings.Settings.accountId));
 
             if (sA.Count > 0)
             {
@@ -243,7 +241,7 @@ namespace WelneVik.Views
             {
                 MResult result = await Api.GetPlannedAudits();
 
-                if (result.status == MResultStatus.Successful)
+                if (result.status == MResultStatus.SUCCESS)
                 {
 
                     // Collects the PlannedAuditIds from this response. Only ids in this list
@@ -299,7 +297,7 @@ namespace WelneVik.Views
                     RefreshList();
                 }
                 else
-                if (result.status == MResultStatus.Unauthorized)
+                if (result.status == MResultStatus.UNAUTHORISED)
                 {
                     await DisplayAlert("Session Expired", "You do not have authorisation to view this data. Please log in again.", "OK");
                     AppSettings.Settings.ClearPersonalData();
@@ -307,7 +305,7 @@ namespace WelneVik.Views
                     return;
                 }
                 else
-                if (result.status == MResultStatus.NotAllowed)
+                if (result.status == MResultStatus.NOCONNECTION)
                 {
                     model.StatusMessage = "You are currently working offline. unable to connect to Telvotro.";
                 }
@@ -354,7 +352,7 @@ namespace WelneVik.Views
                     model.StatusMessage = "Downloading Template...";
                     MResult result = await Api.GetTemplate(audit.TemplateId);
 
-                    if (result.status == MResultStatus.Successful)
+                    if (result.status == MResultStatus.SUCCESS)
                     {
                         template T = (template)result.data;
 
@@ -372,7 +370,7 @@ namespace WelneVik.Views
                         LoadAuditAsync(audit);
                     }
                     else
-                    if (result.status == MResultStatus.Unauthorized)
+                    if (result.status == MResultStatus.UNAUTHORISED)
                     {
                         await DisplayAlert("Session Expired", "You do not have authorisation to view this data. Please log in again.", "OK");
                         AppSettings.Settings.ClearPersonalData();
@@ -380,7 +378,7 @@ namespace WelneVik.Views
                         return;
                     }
                     else
-                    if (result.status == MResultStatus.NotAllowed)
+                    if (result.status == MResultStatus.NOCONNECTION)
                     {
                         model.StatusMessage = "You are currently working offline. unable to connect to Telvotro.";
                     }

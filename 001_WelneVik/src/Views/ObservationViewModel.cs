@@ -1,5 +1,4 @@
 using WelneVik.Library.Models;
-using WelneVik.Library.Threading;
 using System.ComponentModel;
 
 namespace WelneVik.Views

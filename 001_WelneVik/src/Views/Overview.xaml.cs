@@ -47,7 +47,7 @@ namespace WelneVik.Views
             // immediately, without waiting for an upload.
             if (this.model.CurrentAudit.CanUpload)
             {
-                this.model.CurrentAudit.Status = AuditStatus.Completed;
+                this.model.CurrentAudit.Status = AuditStatus.Unsubmitted;
                 this.model.CurrentAudit.Save(false);
                 MessagingCenter.Send<ContentPage, audit>(this, "open_audit", model.CurrentAudit);//Send back to the audits page to remove from the todo list
             }
@@ -111,7 +111,7 @@ namespace WelneVik.Views
                 //Now send the data
                 MResult res = await Api.SubmitAudit(audit);
 
-                if (res.status == MResultStatus.Success)
+                if (res.status == MResultStatus.SUCCESS)
                 {
                     audit_submit_response resp = (audit_submit_response)res.data;
                     if (!String.IsNullOrEmpty(resp.newAuditRef))
@@ -148,7 +148,7 @@ namespace WelneVik.Views
 
                                         MResult resultat = await Api.SubmitImage(model); //Send the image
 
-                                        if (resultat.status == MResultStatus.Success)
+                                        if (resultat.status == MResultStatus.SUCCESS)
                                         {
                                             att.Uploaded = 1;
                                             att.Save();
@@ -192,7 +192,7 @@ namespace WelneVik.Views
                     }
 
                 }
-                else if (res.status == MResultStatus.Unauthorised)
+                else if (res.status == MResultStatus.UNAUTHORISED)
                 {
                     //401 - Unauthorised. Session expired
                     await DisplayAlert("Session Expired", "You do not have authorisation to view this data. Please log in again.", "OK");
@@ -208,7 +208,7 @@ namespace WelneVik.Views
                     model.IsUploading = false;
                     // On a general failure the audit stays Completed and saved, so it is still
                     // offered for upload.
-                    audit.Status = AuditStatus.Completed;
+                    audit.Status = AuditStatus.Unsubmitted;
                     audit.Save(false);
                 }
             }

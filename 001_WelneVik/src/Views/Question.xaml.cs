@@ -1,8 +1,5 @@
 using WelneVik.Controls;
-using WelneVik.Library.Auditing;
-using WelneVik.Library.Globalisation;
 using WelneVik.Library.Models;
-using WelneVik.Library.Resources;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -1,9 +1,5 @@
-using WelneVik.Data;
 using WelneVik.Library.Helpers;
 using WelneVik.Library.Models;
-using WelneVik.Library.Models.APIRequest;
-using WelneVik.Library.Models.APIResult;
-using WelneVik.Services;
 using PCLStorage;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

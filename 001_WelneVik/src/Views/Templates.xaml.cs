@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using WelneVik.Models;
-using WelneVik.Helpers;
 using Plugin.Connectivity;
 using WelneVik.Library;
 using WelneVik.Library.Models;
@@ -169,7 +168,7 @@ namespace WelneVik.Views {
                 
               var result = await Api.GetTemplates();
                 
-                if(result.status == MResultStatus.OK)
+                if(result.status == MResultStatus.SUCCESS)
                 {
                     // Drops every link for the current account before relinking from the server
                     // reply. A template the server no longer returns stays in the local table but
@@ -234,11 +233,11 @@ namespace WelneVik.Views {
 
                     this.RefreshList();
                 }
-                else if (result.status == MResultStatus.NotAuthenticated)
+                else if (result.status == MResultStatus.UNAUTHORISED)
                 {
                     await DisplayAlert("Session Expired", "You do not have authorisation to view this data. Please log in again.", "OK");
                     AppSettings.Settings.ClearPersonalData();
-                    Application.Current.MainPage = new Views.LoginUsername();
+                    Application.Current.MainPage = new LoginUsername();
                     return;
                 }
                 else if ((int)result.status == -100)
@@ -284,7 +283,7 @@ namespace WelneVik.Views {
                     }
 
                     var result = await Api.GetTemplate(templateId);
-                    if (result.status == MResultStatus.OK)
+                    if (result.status == MResultStatus.SUCCESS)
                     {
                         template bm = (template)result.data;
 
@@ -322,11 +321,11 @@ namespace WelneVik.Views {
                             this.model.StatusMessage = "Template Downloaded";
                         }
                     }
-                    else if(result.status == MResultStatus.NotAuthenticated)
+                    else if(result.status == MResultStatus.UNAUTHORISED)
                     {
                         await DisplayAlert("Session Expired", "You do not have authorisation to view this data. Please log in again.", "OK");
                         AppSettings.Settings.ClearPersonalData();
-                        Application.Current.MainPage = new Views.LoginUsername();
+                        Application.Current.MainPage = new LoginUsername();
                         return;
                     }
                     else if ((int)result.status == -100)
