@@ -41,6 +41,8 @@ namespace WelneVik.Library
         public static bool LoadSettings(string database_path)
         {
             Database = new SQLiteConnection(database_path, true);
+            // Before CreateTable, whose own migration would add these columns without defaults.
+            CheckDatabaseUpgrades();
 
             Database.CreateTable<app_settings>(CreateFlags.ImplicitPK | CreateFlags.AutoIncPK);
             Database.CreateTable<settings>(CreateFlags.ImplicitPK | CreateFlags.AutoIncPK);
