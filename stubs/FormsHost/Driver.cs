@@ -13,7 +13,7 @@ namespace WelneVik.FormsHost
     {
         /// <summary>
         /// One command line: answer TEXT | type NAME TEXT | click NAME-OR-TEXT | tap NAME-OR-TEXT |
-        /// select LIST [GROUP] INDEX | pick PICKER INDEX | show.
+        /// select LIST [GROUP] INDEX | pick PICKER INDEX | refresh LIST | show.
         /// </summary>
         public static void Do(string line)
         {
@@ -31,19 +31,20 @@ namespace WelneVik.FormsHost
                     else Select(args[0], int.Parse(args[1]));
                     break;
                 case "pick": Pick(args[0], int.Parse(args[1])); break;
+                case "refresh": Refresh(rest); break;
                 case "show": Host.Log(Show()); break;
                 case "": break;
-                default: Host.Log("[?] answer | type | click | tap | select | pick | show"); break;
+                default: Host.Log("[?] answer | type | click | tap | select | pick | refresh | show"); break;
             }
         }
 
-        /// <summary>The shown pages, top first, each with the elements in its tree.</summary>
-        static IEnumerable<Element> Elements()
+        /// <summary>The shown pages, top first (or only the top page and its parents), each with the elements in its tree.</summary>
+        static IEnumerable<Element> Elements(bool all = true)
         {
-            var pages = Host.Run(() => Host.Shown == null ? new List<Page>() : Chain(Host.Shown));
+            var pages = Host.Run(() => Host.Shown == null ? new List<Page>() : all ? Host.ShownPages.Reverse().ToList() : Chain(Host.Shown));
             foreach (var page in pages)
             {
-                foreach (var e in Tree(page))
+                foreach (var e in Tree(page).Where(e => e == page || !(e is Page)))
                     yield return e;
                 foreach (var item in page.ToolbarItems)
                     yield return item;
@@ -59,8 +60,11 @@ namespace WelneVik.FormsHost
             return list;
         }
 
+        /// <summary>The element and what it holds, less what is hidden.</summary>
         static IEnumerable<Element> Tree(Element element)
         {
+            if (element is VisualElement visual && !visual.IsVisible)
+                yield break;
             yield return element;
             IEnumerable<Element> children = ((IElementController)element).LogicalChildren;
             if (element is ListView list)
@@ -106,14 +110,23 @@ namespace WelneVik.FormsHost
             }
         }
 
-        /// <summary>The element with that x:Name, else the first with that text, on the shown pages.</summary>
+        /// <summary>
+        /// The element with that x:Name, else the first with that text or of that type, on the shown
+        /// pages; "NAME#n" takes the nth of those with that name, text or type.
+        /// </summary>
         public static T Find<T>(string nameOrText) where T : class
         {
+            var nth = 1;
+            var hash = nameOrText.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(nameOrText.Substring(hash + 1), out nth))
+                nameOrText = nameOrText.Substring(0, hash);
+            else
+                nth = 1;
             return Host.Run(() =>
             {
                 var all = Elements().ToList();
-                var found = all.OfType<Page>().Select(p => p.FindByName<object>(nameOrText)).OfType<T>().FirstOrDefault()
-                    ?? all.OfType<T>().FirstOrDefault(e => e is Element el && (el.StyleId == nameOrText || Text(el) == nameOrText));
+                var found = nth == 1 ? all.OfType<Page>().Select(p => p.FindByName<object>(nameOrText)).OfType<T>().FirstOrDefault() : null;
+                found = found ?? all.OfType<T>().Where(e => e is Element el && (el.StyleId == nameOrText || Text(el) == nameOrText || (!(e is Page) && e.GetType().Name == nameOrText))).Skip(nth - 1).FirstOrDefault();
                 if (found == null)
                     throw new InvalidOperationException("No " + typeof(T).Name + " \"" + nameOrText + "\" on " + Host.Shown?.GetType().Name);
                 return found;
@@ -177,6 +190,13 @@ namespace WelneVik.FormsHost
             });
         }
 
+        /// <summary>Pulls a list down to refresh it.</summary>
+        public static void Refresh(string listName)
+        {
+            var list = Find<ListView>(listName);
+            Host.Run(() => ((IListViewController)list).SendRefreshing());
+        }
+
         public static void Pick(string pickerName, int index)
         {
             var picker = Find<Picker>(pickerName);
@@ -189,13 +209,11 @@ namespace WelneVik.FormsHost
             return Host.Run(() =>
             {
                 var lines = new List<string> { "[shown] " + Host.Shown?.GetType().Name };
-                foreach (var e in Elements())
+                foreach (var e in Elements(false))
                 {
-                    if (e is VisualElement v && !v.IsVisible)
-                        continue;
                     var name = string.IsNullOrEmpty(e.StyleId) ? "" : e.StyleId + ": ";
                     if (e is Picker p)
-                        lines.Add("  picker " + name + p.SelectedItem + " of " + string.Join(", ", (p.ItemsSource ?? (IList)p.Items).Cast<object>()));
+                        lines.Add("  picker " + name + (p.SelectedIndex >= 0 ? p.Items[p.SelectedIndex] : "") + " of " + string.Join(", ", p.Items));
                     else if (e is ListView l)
                         lines.Add("  list " + name + Cells(l).Count() + " rows");
                     else if (!string.IsNullOrWhiteSpace(Text(e)))

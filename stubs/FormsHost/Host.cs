@@ -41,6 +41,9 @@ namespace WelneVik.FormsHost
         /// <summary>The page on top: the top modal or the main page, through its detail and navigation.</summary>
         public static Page Shown => shown.LastOrDefault();
 
+        /// <summary>Every page shown: the main page or top modal down to Shown, with a menu (Master) beside its detail.</summary>
+        public static IReadOnlyList<Page> ShownPages => shown;
+
         public static Action<string> Log = Console.WriteLine;
 
         /// <summary>What Forms.Init and the Android head do before LoadApplication.</summary>

@@ -54,6 +54,9 @@ namespace WelneVik.Tests
             if (freshStorage || Storage == null)
                 Storage = Directory.CreateTempSubdirectory("welnevik-app").FullName;
             Environment.SetEnvironmentVariable("WELNEVIK_LOCAL_STORAGE", Storage);
+            // A new process: nothing synced yet.
+            AppSettings.DashboardLastCheck = DateTime.MinValue;
+            AppSettings.TemplatesLastCheck = DateTime.MinValue;
             Host.Init();
             Host.Start();
         }
@@ -73,9 +76,11 @@ namespace WelneVik.Tests
         }
 
         /// <summary>Signs in through the login pages with a new service and storage, and sets PIN 1234.</summary>
-        public static RootPage SignIn(string user = "alice", string password = "secret1", string memInfo = "blue")
+        public static RootPage SignIn(string user = "alice", string password = "secret1", string memInfo = "blue", Action<JsonObject> edit = null)
         {
             StartService();
+            if (edit != null)
+                EditData(edit);
             StartApp();
             Page<LoginUsername>();
             Driver.Type("UserName", user);

@@ -177,7 +177,7 @@ namespace WelneVik.Views
         {
             // The whole list is replaced rather than edited in place, so the view picks up the new
             // set of groups.
-            model.Items = new List<PlannedAuditListItem>();
+            var items = new List<PlannedAuditListItem>();
 
             PlannedAuditListItem pA = new PlannedAuditListItem();
             pA.Heading = "Pending";
@@ -188,7 +188,7 @@ namespace WelneVik.Views
             // set, and can be zero.
             if (pA.Count > 0)
             {
-                model.Items.Add(pA);
+                items.Add(pA);
             }
 
             model.UnstartedCount = pA.Count;
@@ -199,7 +199,7 @@ namespace WelneVik.Views
 
             if (iA.Count > 0)
             {
-                model.Items.Add(iA);
+                items.Add(iA);
             }
 
             model.IncompleteCount = iA.Count;
@@ -210,7 +210,7 @@ namespace WelneVik.Views
 
             if (sA.Count > 0)
             {
-                model.Items.Add(sA);
+                items.Add(sA);
             }
 
             model.UnsubmittedCount = sA.Count;
@@ -220,6 +220,8 @@ namespace WelneVik.Views
             // This message is overwritten by the later sync status, or by "Audit deleted." after a
             // delete, because RefreshList runs after those.
             model.StatusMessage = (model.UnstartedCount + model.IncompleteCount + model.UnsubmittedCount).ToString() + " Audits found.";
+
+            model.Items = items;
 
             // The list and the "Lets get started" panel are mutually exclusive. The panel shows
             // only when all three groups are empty.
