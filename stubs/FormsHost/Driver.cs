@@ -13,7 +13,7 @@ namespace WelneVik.FormsHost
     {
         /// <summary>
         /// One command line: answer TEXT | type NAME TEXT | click NAME-OR-TEXT | tap NAME-OR-TEXT |
-        /// select LIST [GROUP] INDEX | pick PICKER INDEX | refresh LIST | show.
+        /// select LIST [GROUP] INDEX | pick PICKER INDEX | refresh LIST | toggle SWITCH | show.
         /// </summary>
         public static void Do(string line)
         {
@@ -32,9 +32,10 @@ namespace WelneVik.FormsHost
                     break;
                 case "pick": Pick(args[0], int.Parse(args[1])); break;
                 case "refresh": Refresh(rest); break;
+                case "toggle": Toggle(rest); break;
                 case "show": Host.Log(Show()); break;
                 case "": break;
-                default: Host.Log("[?] answer | type | click | tap | select | pick | refresh | show"); break;
+                default: Host.Log("[?] answer | type | click | tap | select | pick | refresh | toggle | show"); break;
             }
         }
 
@@ -188,6 +189,12 @@ namespace WelneVik.FormsHost
                 if (group >= 0) list.NotifyRowTapped(group, index, cell);
                 else list.NotifyRowTapped(index, cell);
             });
+        }
+
+        public static void Toggle(string switchName)
+        {
+            var toggle = Find<Switch>(switchName);
+            Host.Run(() => toggle.IsToggled = !toggle.IsToggled);
         }
 
         /// <summary>Pulls a list down to refresh it.</summary>

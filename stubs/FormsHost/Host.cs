@@ -82,6 +82,9 @@ namespace WelneVik.FormsHost
             Init();
             return Run(() =>
             {
+                // A running app is closed first, as when its activity ends.
+                foreach (var page in Enumerable.Reverse(shown))
+                    page.SendDisappearing();
                 shown = new List<Page>();
                 var app = new App();
                 App = app;

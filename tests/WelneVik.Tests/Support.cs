@@ -54,6 +54,7 @@ namespace WelneVik.Tests
             if (freshStorage || Storage == null)
                 Storage = Directory.CreateTempSubdirectory("welnevik-app").FullName;
             Environment.SetEnvironmentVariable("WELNEVIK_LOCAL_STORAGE", Storage);
+            Host.Answers.Clear();
             // A new process: nothing synced yet.
             AppSettings.DashboardLastCheck = DateTime.MinValue;
             AppSettings.TemplatesLastCheck = DateTime.MinValue;

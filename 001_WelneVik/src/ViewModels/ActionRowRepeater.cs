@@ -95,7 +95,7 @@ namespace WelneVik.ViewModels
                         // When the primary has a secondary list, a secondary id that matches
                         // nothing hides the row entirely instead of falling back to the primary
                         // title.
-                        if (rc.Primary.RootCauseSecondary != null)
+                        if (rc.Primary.HasSecondary)
                         {
                             rc.Secondary = rc.Primary.RootCauseSecondary.Where(e => e.RootCauseId == rc.RootCauseSecondary).FirstOrDefault();
                             if (rc.Secondary != null) 

@@ -165,7 +165,7 @@ namespace WelneVik.Views
                 {
                     root_cause += " - (Required)";
                 }
-                else if (arg.QuestionAnswer.IsActionRequired)
+                else if (arg.QuestionAnswer.IsRootCauseOptional)
                 {
                     root_cause += " - (Optional)";
                 }
@@ -390,7 +390,7 @@ namespace WelneVik.Views
             // stack would still answer taps meant for the visible page.
             Unsubscribe();
 
-            MessagingCenter.Send(this, "hide_obs");
+            MessagingCenter.Send<ContentPage>(this, "hide_obs");
         }
 
         private void PreviousSection(object sender, EventArgs e)
