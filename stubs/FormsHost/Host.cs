@@ -128,6 +128,9 @@ namespace WelneVik.FormsHost
             }
         }
 
+        /// <summary>Work queued for the main thread.</summary>
+        public static int Pending => queue.Count;
+
         public static bool IsMainThread => Thread.CurrentThread == mainThread;
 
         public static void Post(Action action) => queue.Add(action);
@@ -155,7 +158,7 @@ namespace WelneVik.FormsHost
             while (!Run(condition))
             {
                 if (DateTime.UtcNow > until)
-                    throw new TimeoutException("Waited for " + what + "; shown: " + Shown?.GetType().Name + "; last dialog: " + Dialogs.LastOrDefault());
+                    throw new TimeoutException("Waited for " + what + "; shown: " + Shown?.GetType().Name + "; last dialog: " + Dialogs.LastOrDefault() + "; last error: " + Errors.LastOrDefault());
                 Thread.Sleep(20);
             }
         }

@@ -74,6 +74,8 @@ namespace WelneVik.Tests
         {
             Support.StartService();
             Support.StartApp();
+            Support.Page<LoginUsername>();
+            UserManager.CheckUsernameAsync("alice", new device_info { brand = "x", model = "tablet" }).Wait();
             Host.Run(() => { AppSettings.Settings.logged_in = true; AppSettings.Settings.Save(); });
             Support.StartApp(false);
             Support.Page<LoginSetPin>();

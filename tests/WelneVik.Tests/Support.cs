@@ -54,8 +54,11 @@ namespace WelneVik.Tests
             if (freshStorage || Storage == null)
                 Storage = Directory.CreateTempSubdirectory("welnevik-app").FullName;
             Environment.SetEnvironmentVariable("WELNEVIK_LOCAL_STORAGE", Storage);
+            // The app that ran before finishes what it was doing; then, as in a new process,
+            // nothing is synced yet.
+            for (int idle = 0; idle < 5; idle = Host.Pending == 0 ? idle + 1 : 0)
+                System.Threading.Thread.Sleep(40);
             Host.Answers.Clear();
-            // A new process: nothing synced yet.
             AppSettings.DashboardLastCheck = DateTime.MinValue;
             AppSettings.TemplatesLastCheck = DateTime.MinValue;
             Host.Init();
@@ -98,6 +101,8 @@ namespace WelneVik.Tests
             TypePin("1234");
             Driver.Click("loginButton");
             Host.WaitFor(() => Host.App.MainPage is RootPage, "RootPage");
+            // The account's settings arrive before the person goes on.
+            Host.WaitFor(() => AppSettings.Configuration != null, "settings synced");
             return Host.Run(() => (RootPage)Host.App.MainPage);
         }
 

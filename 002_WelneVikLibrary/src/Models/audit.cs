@@ -374,8 +374,8 @@ namespace WelneVik.Library.Models {
                 } else {
                     foreach (section section in Template.Sections) {
                         // Non-standard templates add up raw answer values, not-applicable markers
-                        // included, and show that total without a percentage.
-                        section.ActualScore = section.Questions.Where(e => e.QuestionAnswer.CurrentAnswer != null).Sum(e => e.QuestionAnswer.CurrentAnswer.AnswerValue);
+                        // left out, and show that total without a percentage.
+                        section.ActualScore = section.Questions.Where(e => e.QuestionAnswer.CurrentAnswer != null && e.QuestionAnswer.CurrentAnswer.AnswerValue != int.MinValue && e.QuestionAnswer.CurrentAnswer.AnswerValue != (Int32.MinValue + 1)).Sum(e => e.QuestionAnswer.CurrentAnswer.AnswerValue);
                         section.ShowScore = false;
                     }
 
