@@ -110,7 +110,14 @@ namespace WelneVik.Tests
         [Fact]
         public void FailedUploadKeepsTheAuditAndAnExpiredSessionSignsOut()
         {
-            var page = Report(3, 3, 3, 3);
+            Report(3, 3, 3, 3);
+            // J10: an unsubmitted audit's report opens from the dashboard.
+            Driver.Click("Dashboard");
+            var dashboard = Support.Page<Dashboard>();
+            Host.WaitFor(() => dashboard.model.UnsubmittedCount == 1 && !dashboard.model.IsRefreshing, "unsubmitted listed");
+            Host.Answers.Enqueue("Go to Report");
+            Driver.Select("ListView", 0, 1);
+            Support.Page<Overview>();
             Support.StopService();
             var before = Support.DialogCount;
             Driver.Click("Upload");
