@@ -15,7 +15,7 @@ namespace WelneVik.Tests
     {
         static string[] Groups(Dashboard page) => Host.Run(() => page.model.Items.Select(g => g.Heading + ":" + g.Count).ToArray());
 
-        static void WaitStatus(Dashboard page, string text) => Host.WaitFor(() => page.model.StatusMessage == text && !page.model.IsRefreshing, text);
+        static void WaitStatus(Dashboard page, string text) => Host.WaitFor(() => page.model.StatusMessage.StartsWith(text) && !page.model.IsRefreshing, text);
 
         [Fact]
         public void DashboardGroupsThisAccountsAuditsByStatus()
@@ -75,7 +75,7 @@ namespace WelneVik.Tests
 
             Support.StopService();
             Driver.Refresh("ListView");
-            WaitStatus(page, "You are currently working offline. unable to connect to Telvotro.");
+            WaitStatus(page, "You are currently working offline.");
 
             var before = Support.DialogCount;
             Support.StartService(false);

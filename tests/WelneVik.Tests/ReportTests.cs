@@ -102,7 +102,7 @@ namespace WelneVik.Tests
             Assert.Equal(0, Host.Run(() => AppSettings.Database.Table<attachment>().Count()));
 
             // J23: the portal button hands the address to the device and shows the dashboard.
-            Driver.Click("Log in to TelvoTro");
+            Driver.Click("Button#1");
             Support.Page<Dashboard>();
             Assert.Contains(Host.OpenedUris, u => u.Host == "www.auditportal.example");
         }

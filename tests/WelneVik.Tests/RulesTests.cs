@@ -130,6 +130,16 @@ namespace WelneVik.Tests
             Assert.Equal("X", audit.Questions.Single(q => q.QuestionId == "b").Answer);
             Assert.Equal(1, audit.AttachmentCount);
             Assert.Null(audit.Template);
+
+            // An N/A answer saved again after loading (a comment, say) is still N/A next time.
+            var answers = new List<answer> { NA, Zero };
+            var loaded = AppSettings.Database.Find<answered_question>(na.id);
+            loaded.Load(answers);
+            loaded.Comment = "not fitted";
+            loaded.Save();
+            var again = AppSettings.Database.Find<answered_question>(na.id);
+            again.Load(answers);
+            Assert.Same(NA, again.CurrentAnswer);
         }
 
         [Fact]

@@ -92,7 +92,7 @@ namespace WelneVik.ViewModels
                     rc.Primary = AppSettings.Configuration.RootCause.Where(e => e.RootCauseId == rc.RootCausePrimary).FirstOrDefault();
                     if (rc.Primary != null) 
                     {
-                        // When the primary has a secondary list, a secondary id that matches
+                        // When the primary has secondaries, a secondary id that matches
                         // nothing hides the row entirely instead of falling back to the primary
                         // title.
                         if (rc.Primary.HasSecondary)

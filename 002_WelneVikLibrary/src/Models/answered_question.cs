@@ -349,7 +349,8 @@ namespace WelneVik.Library.Models
         {
             foreach (answer check in PossibleAnswers)
             {
-                if (check.AnswerValue.ToString() == Answer)
+                // "N" is an N/A answer that was saved again after an earlier Load.
+                if (check.AnswerValue.ToString() == Answer || (Answer == "N" && check.AnswerValue <= Int32.MinValue + 1))
                     _CurrentAnswer = check;
             }
 
