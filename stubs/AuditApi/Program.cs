@@ -49,9 +49,11 @@ namespace WelneVik.AuditApi
                 .First(a => (string)a["AccountId"] == (string)user["accountId"]);
             IResult Json(JsonNode node) => Results.Content(node.ToJsonString(), "application/json");
             async Task<JsonObject> Body(HttpContext ctx) => JsonNode.Parse(await new StreamReader(ctx.Request.Body).ReadToEndAsync()).AsObject();
+            // Every version of the templates whose MasterId the account lists.
+            JsonObject[] Versions(JsonObject data, JsonObject account) => data["templates"].AsArray().OfType<JsonObject>()
+                .Where(t => account["Templates"].AsArray().Any(m => (int)m == (int)t["MasterId"])).ToArray();
             // The account's templates: each of its masters at its newest version.
-            JsonObject[] Templates(JsonObject data, JsonObject account) => data["templates"].AsArray().OfType<JsonObject>()
-                .Where(t => account["Templates"].AsArray().Any(m => (int)m == (int)t["MasterId"]))
+            JsonObject[] Templates(JsonObject data, JsonObject account) => Versions(data, account)
                 .GroupBy(t => (int)t["MasterId"]).Select(g => g.OrderBy(t => (int)t["TemplateId"]).Last()).ToArray();
 
             // Only the first two steps of signing in go without an issued key.
@@ -129,9 +131,7 @@ namespace WelneVik.AuditApi
             app.MapGet(api + "gettemplate/{id:int}", (HttpContext ctx, int id) =>
             {
                 var data = Data();
-                var masters = Account(data, Session(ctx, data))["Templates"].AsArray().Select(m => (int)m);
-                var template = data["templates"].AsArray().OfType<JsonObject>()
-                    .FirstOrDefault(t => (int)t["TemplateId"] == id && masters.Contains((int)t["MasterId"]));
+                var template = Versions(data, Account(data, Session(ctx, data))).FirstOrDefault(t => (int)t["TemplateId"] == id);
                 return Json(template ?? new JsonObject { ["error"] = "Template " + id + " is not available to this account" });
             });
 

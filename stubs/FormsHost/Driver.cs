@@ -45,7 +45,7 @@ namespace WelneVik.FormsHost
             var pages = Host.Run(() => Host.Shown == null ? new List<Page>() : all ? Host.ShownPages.Reverse().ToList() : Chain(Host.Shown));
             foreach (var page in pages)
             {
-                foreach (var e in Tree(page).Where(e => e == page || !(e is Page)))
+                foreach (var e in Tree(page))
                     yield return e;
                 foreach (var item in page.ToolbarItems)
                     yield return item;
@@ -105,7 +105,7 @@ namespace WelneVik.FormsHost
                 case Button b: return b.Text;
                 case Label l: return l.Text;
                 case MenuItem m: return m.Text;
-                case InputView i: return i.GetValue(Entry.TextProperty) as string ?? (e as Editor)?.Text;
+                case InputView i: return i.Text;
                 case TextCell c: return c.Text;
                 default: return null;
             }
@@ -139,9 +139,7 @@ namespace WelneVik.FormsHost
             var input = Find<Element>(name);
             Host.Run(() =>
             {
-                if (input is Entry entry) entry.Text = text;
-                else if (input is Editor editor) editor.Text = text;
-                else if (input is SearchBar search) search.Text = text;
+                if (input is InputView view) view.Text = text;
                 else throw new InvalidOperationException(name + " takes no text");
             });
         }
@@ -151,8 +149,7 @@ namespace WelneVik.FormsHost
             var element = Find<Element>(nameOrText);
             Host.Run(() =>
             {
-                if (element is Button button) ((IButtonController)button).SendClicked();
-                else if (element is ImageButton image) ((IButtonController)image).SendClicked();
+                if (element is IButtonController button) button.SendClicked();
                 else if (element is MenuItem item) ((IMenuItemController)item).Activate();
                 else Tap(element);
             });
