@@ -187,6 +187,7 @@ namespace WelneVik.Tests
             Host.Answers.Enqueue("Yes");
             Driver.Tap("Action Assigned Elsewhere");
             Host.WaitFor(() => !Questions(page)[0].CurrentQuestion.QuestionAnswer.ActionAssignedElsewhere, "elsewhere removed");
+            Assert.False(Stored("S101-1-Q1").ActionAssignedElsewhere);
         }
 
         [Fact]

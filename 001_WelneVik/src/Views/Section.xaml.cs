@@ -106,6 +106,7 @@ namespace WelneVik.Views
                 if(action == "Yes")
                 {
                     ((Question)e).CurrentQuestion.QuestionAnswer.ActionIsAssignedElsehwere = false;
+                    ((Question)e).CurrentQuestion.QuestionAnswer.Save();
                 }
             });
 
