@@ -15,6 +15,12 @@ namespace WelneVik
             copy_right_text.Text = "Copyright (c) " + DateTime.Now.Year + " - Callero Ltd";
             
             ClearPin();
+
+            // Failed attempts are stored, so closing the app does not give fresh tries.
+            if (Library.AppSettings.Settings.pin_attempts > 0)
+                Attempts.IsVisible = true;
+            if (Library.AppSettings.Settings.pin_attempts > 1)
+                Attempts.Text = "1 Attempt left";
 		}
 
 		async void OnSubmitClick(object sender, EventArgs e)
@@ -25,7 +31,7 @@ namespace WelneVik
             int a = 0;
             // An empty box leaves too few digits, and a sign or other non-digit fails the parse.
             // Either way the user sees "Invalid Character".
-            if (int.TryParse(Pin1.Text + Pin2.Text + Pin3.Text + Pin4.Text, out a) == false)
+            if (int.TryParse(Pin1.Text + Pin2.Text + Pin3.Text + Pin4.Text, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out a) == false)
             {
                 // something went wrong :(
                 ClearPin();
@@ -45,6 +51,8 @@ namespace WelneVik
                     if (Library.AppSettings.Settings.pin_no == Convert.ToInt32(Pin1.Text + Pin2.Text + Pin3.Text + Pin4.Text))
                     {
                         // correct pin entered
+                        Library.AppSettings.Settings.pin_attempts = 0;
+                        Library.AppSettings.Settings.Save();
                         Xamarin.Forms.Application.Current.MainPage = new RootPage();
                     }
                     else
@@ -59,6 +67,8 @@ namespace WelneVik
                         else
                         {
                             NetworkConnectivity.Text = "Incorrect Pin Entered";
+                            Library.AppSettings.Settings.pin_attempts++;
+                            Library.AppSettings.Settings.Save();
 
                             ClearPin();
                             if (Attempts.IsVisible == false)
@@ -69,8 +79,8 @@ namespace WelneVik
                             {
                                 // The Attempts label starts hidden with "2 Attempts left", so the
                                 // first wrong PIN only reveals it, the second changes it to this
-                                // text, and the third lands here. That gives three tries in all,
-                                // and the count lives only in the label.
+                                // text, and the third lands here. That gives three tries in all;
+                                // the constructor sets the label from the stored count.
                                 if (Attempts.Text == "1 Attempt left")
                                 {
                                     // Awaited so the alert is dismissed before the data is wiped

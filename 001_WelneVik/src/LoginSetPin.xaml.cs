@@ -31,7 +31,7 @@ namespace WelneVik
             int i;
 
             //Check numbers only
-            if (!int.TryParse(Pin1.Text + Pin2.Text + Pin3.Text + Pin4.Text, out i))
+            if (!int.TryParse(Pin1.Text + Pin2.Text + Pin3.Text + Pin4.Text, System.Globalization.NumberStyles.None, System.Globalization.CultureInfo.InvariantCulture, out i))
             {
                 ClearPin();
                 NetworkConnectivity.Text = "NUMBERS ONLY";

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using SkiaSharp;
 using WelneVik.FormsHost;
 using WelneVik.Library;
@@ -184,10 +185,33 @@ namespace WelneVik.Tests
             Assert.True(Stored("S101-1-Q1").ActionAssignedElsewhere);
             Assert.Equal("green_plus", Icon(page, 0));
             Expand(page, 0);
+
+            // An image picked while the section was left and shown again leaves one prompt a tap.
+            var picker = new WaitingPicker();
+            var gallery = DependencyService.Get<Controls.IPicturePicker>();
+            DependencyService.RegisterSingleton<Controls.IPicturePicker>(picker);
+            try
+            {
+                Options(page, 0, "Images (0)", "Select existing from device");
+                Host.WaitFor(() => picker.Asked, "gallery opened");
+                Driver.Click("Add Observation");
+                Support.Page<ModalViews.AddObservation>();
+                Host.Answers.Enqueue("Yes");
+                Driver.Click("Cancel");
+                Refreshed(page);
+                picker.Picked.SetResult(File.OpenRead(MakeImage("late.jpg")));
+                Host.WaitFor(() => AppSettings.Database.Table<attachment>().Count() == 1, "image saved");
+            }
+            finally
+            {
+                DependencyService.RegisterSingleton(gallery);
+            }
+            var before = Support.DialogCount;
             Host.Answers.Enqueue("Yes");
             Driver.Tap("Action Assigned Elsewhere");
             Host.WaitFor(() => !Questions(page)[0].CurrentQuestion.QuestionAnswer.ActionAssignedElsewhere, "elsewhere removed");
             Assert.False(Stored("S101-1-Q1").ActionAssignedElsewhere);
+            Assert.Equal(1, Host.Run(() => Host.Dialogs.Skip(before).Count(d => d.Contains("remove 'Action assigned elsewhere'"))));
         }
 
         [Fact]
@@ -289,6 +313,33 @@ namespace WelneVik.Tests
             before = Support.DialogCount;
             Options(page, 0, "Images (1)", "Take new photo");
             Host.WaitForDialog("No Camera", before);
+
+            // Without a camera, or after a cancelled pick, the options still open and the section
+            // is rebuilt when it shows again.
+            Support.Idle();
+            Environment.SetEnvironmentVariable("WELNEVIK_GALLERY_IMAGE", null);
+            Options(page, 0, "Images (1)", "Select existing from device");
+            Support.WaitForDialogAnswered("Select existing from device");
+            Support.Idle();
+            var shown = Questions(page)[0];
+            Options(page, 0, "Comments");
+            Support.Page<ModalViews.QuestionComment>();
+            Driver.Type("FieldEditor", "Seen");
+            Driver.Click("Save Comments");
+            Refreshed(page);
+            Assert.NotSame(shown, Questions(page)[0]);
+        }
+
+        class WaitingPicker : Controls.IPicturePicker
+        {
+            public readonly TaskCompletionSource<Stream> Picked = new TaskCompletionSource<Stream>();
+            public bool Asked;
+
+            public Task<Stream> GetImageStreamAsync()
+            {
+                Asked = true;
+                return Picked.Task;
+            }
         }
 
         [Fact]

@@ -58,6 +58,13 @@ namespace WelneVik.Tests
             Support.SignIn();
             var page = Support.Page<Dashboard>();
             Host.WaitFor(() => page.model.UnstartedCount == 2, "two planned audits");
+            // Another account's planned audit on this device is not this account's to remove.
+            var other = Host.Run(() =>
+            {
+                var a = new audit { AccountId = "OTHER", PlannedAuditId = 6001, planned = true };
+                a.Save();
+                return a;
+            });
             Support.EditData(d =>
             {
                 var planned = d["plannedAudits"].AsArray();
@@ -67,7 +74,8 @@ namespace WelneVik.Tests
             });
             Driver.Refresh("ListView");
             Host.WaitFor(() => AppSettings.Database.Table<audit>().Any(a => a.PlannedAuditId == 5003), "new planned audit");
-            var audits = Host.Run(() => AppSettings.Database.Table<audit>().ToList());
+            Assert.Equal(1, Host.Run(() => AppSettings.Database.Table<audit>().Count(a => a.id == other.id)));
+            var audits = Host.Run(() => AppSettings.Database.Table<audit>().Where(a => a.id != other.id).ToList());
             Assert.Equal(new long[] { 5001, 5003 }, audits.Select(a => a.PlannedAuditId).OrderBy(i => i));
             Assert.Equal("2027-01-15", audits.Single(a => a.PlannedAuditId == 5001).AuditDueDate);
             Assert.True(audits.All(a => a.planned && a.AccountId == "ACME" && a.Status == AuditStatus.NotStarted));

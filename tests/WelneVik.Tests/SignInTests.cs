@@ -114,8 +114,14 @@ namespace WelneVik.Tests
             Support.Page<LoginCheckPin>();
             Support.TypePin("1111");
             Host.WaitFor(() => Driver.Find<Xamarin.Forms.Label>("Attempts").IsVisible, "attempts shown");
+            // A relaunch keeps the count of failed attempts.
+            Support.StartApp(false);
+            Support.Page<LoginCheckPin>();
+            Host.WaitFor(() => Driver.Find<Xamarin.Forms.Label>("Attempts").IsVisible, "attempts still shown");
             Support.TypePin("2222");
             Support.WaitText("Attempts", "1 Attempt left");
+            Support.StartApp(false);
+            Support.Page<LoginCheckPin>();
             Support.TypePin("3333");
             Support.Page<LoginUsername>();
             Assert.Equal("", Host.Run(() => AppSettings.Settings.userName));

@@ -56,13 +56,19 @@ namespace WelneVik.Tests
             Environment.SetEnvironmentVariable("WELNEVIK_LOCAL_STORAGE", Storage);
             // The app that ran before finishes what it was doing; then, as in a new process,
             // nothing is synced yet.
-            for (int idle = 0; idle < 5; idle = Host.Pending == 0 ? idle + 1 : 0)
-                System.Threading.Thread.Sleep(40);
+            Idle();
             Host.Answers.Clear();
             AppSettings.DashboardLastCheck = DateTime.MinValue;
             AppSettings.TemplatesLastCheck = DateTime.MinValue;
             Host.Init();
             Host.Start();
+        }
+
+        /// <summary>Waits until the main thread has had nothing to do for a while.</summary>
+        public static void Idle()
+        {
+            for (int idle = 0; idle < 5; idle = Host.Pending == 0 ? idle + 1 : 0)
+                System.Threading.Thread.Sleep(40);
         }
 
         public static string DatabasePath => Path.Combine(Storage, "SQL", "database.sql");

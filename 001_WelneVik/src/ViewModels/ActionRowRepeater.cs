@@ -8,8 +8,8 @@ using System.Linq;
 namespace WelneVik.ViewModels
 {
     /// <summary>
-    /// Builds one row per item when ItemSource is assigned; rows are appended and existing children
-    /// are never removed.
+    /// Builds one row per item when ItemSource is assigned; the rows of an earlier source are
+    /// removed first.
     /// </summary>
     public class ActionRowRepeater : StackLayout
     {
@@ -69,6 +69,7 @@ namespace WelneVik.ViewModels
             // including skipped ones. Example: action, root cause, action gives "Action 1", "Root
             // Cause 2", "Action 3".
             var acCount = 1;
+            ((ActionRowRepeater)bindable).Children.Clear();
             foreach (var item in source)
             {
                 if (item is action) 

@@ -282,11 +282,11 @@ namespace WelneVik.Views
                     }
 
                     //remove deleted planned audits
-                    List<audit> to_delete = AppSettings.Database.Table<audit>().Where(e => e.PlannedAuditId > 0 && !current_planned.Contains(e.PlannedAuditId)).ToList();
+                    List<audit> to_delete = AppSettings.Database.Table<audit>().Where(e => e.PlannedAuditId > 0 && !current_planned.Contains(e.PlannedAuditId) && e.AccountId == AppSettings.Settings.accountId).ToList();
 
-                    // Any stored audit with a PlannedAuditId above zero that the server no longer
-                    // lists is removed here, whatever its account or progress. An empty server
-                    // list therefore deletes every stored planned audit.
+                    // Any stored audit of this account with a PlannedAuditId above zero that the
+                    // server no longer lists is removed here, whatever its progress. An empty server
+                    // list therefore deletes every stored planned audit of the account.
                     foreach (audit A in to_delete)
                     {
                         A.Delete();
@@ -383,6 +383,10 @@ namespace WelneVik.Views
                     if (result.status == MResultStatus.NOCONNECTION)
                     {
                         model.StatusMessage = "You are currently working offline. unable to connect to Telvotro.";
+                    }
+                    else
+                    {
+                        model.StatusMessage = "Unable to download the template, please retry.";
                     }
                 }
                 catch (Exception ex)

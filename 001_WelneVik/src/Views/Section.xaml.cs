@@ -90,7 +90,9 @@ namespace WelneVik.Views
             }
 
             // Subscriptions are removed in OnDisappearing and added again here, so each appearance
-            // holds exactly one handler per message and hidden pages react to none.
+            // holds exactly one handler per message and hidden pages react to none. The images
+            // handler calls OnAppearing again while subscribed, so any old ones go first.
+            Unsubscribe();
             SubScribe();
 
             MessagingCenter.Send<ContentPage>(this, "show_obs");
@@ -209,9 +211,8 @@ namespace WelneVik.Views
                             if (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)
                             {
                                 await DisplayAlert("", "No Camera", "OK");
-                                // Returning here, and after a cancelled photo at 213, leaves
-                                // SavingImage and processing set; OnAppearing clears processing on
-                                // the next appearance.
+                                // Returning here, or after a cancelled photo below, clears
+                                // SavingImage and processing in the finally block.
                                 return;
                             }
 
@@ -253,6 +254,7 @@ namespace WelneVik.Views
                                 // The whole image is buffered so the same bytes can be sniffed for
                                 // a type, written to disk and resized for the thumbnail.
                                 stream.CopyTo(ms);
+                                stream.Dispose();
                                 var barray = ms.ToArray();
                                 var ext = Extension(barray);
 
@@ -303,6 +305,11 @@ namespace WelneVik.Views
                     {
                         await DisplayAlert("Error", "Failed to save photo, reason: " + ex.Message, "OK");
 
+                    }
+                    finally
+                    {
+                        SavingImage = false;
+                        processing = false;
                     }
 
 

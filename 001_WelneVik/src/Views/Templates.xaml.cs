@@ -249,13 +249,14 @@ namespace WelneVik.Views {
                     this.model.StatusMessage = result.data.ToString();
                 }
             
-                // Not reached when an exception is thrown, so the pull-to-refresh spinner stays on
-                // after an error.
+                // Not reached when an exception is thrown; the catch below stops the
+                // pull-to-refresh spinner then.
                 this.model.IsRefreshing = false;
             }
             catch (Exception ex)
             {
                 this.model.StatusMessage = ex.Message;
+                this.model.IsRefreshing = false;
 
             }
         }
@@ -331,6 +332,10 @@ namespace WelneVik.Views {
                     else if ((int)result.status == -100)
                     {
                         this.model.StatusMessage = "You are currently working offline. unable to connect to Telvotro.";
+                    }
+                    else
+                    {
+                        this.model.StatusMessage = "Unable to download the template, please retry.";
                     }
                 }
                 catch (Exception ex)

@@ -27,6 +27,8 @@ namespace WelneVik.Library.Models
 
         public int pin_no { get; set; }
 
+        public int pin_attempts { get; set; }
+
         public app_settings()
         {
             this.database_version = 0;
@@ -44,6 +46,7 @@ namespace WelneVik.Library.Models
 
             // app_version is not set here, so it starts null.
             this.pin_no = 0;
+            this.pin_attempts = 0;
         }
 
         /// <summary>
@@ -63,6 +66,7 @@ namespace WelneVik.Library.Models
             this.userName = "";
 
             this.logged_in = false;
+            this.pin_attempts = 0;
 
             this.Save();
         }
