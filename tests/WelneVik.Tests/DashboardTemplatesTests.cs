@@ -106,22 +106,26 @@ namespace WelneVik.Tests
             Assert.True(Host.Run(() => AppSettings.Database.Table<template>().Single(t => t.TemplateId == 201).Downloaded));
             Assert.Equal(5, Host.Run(() => create.CurrentAudit.Template.Sections.Sum(s => s.Questions.Count) + create.CurrentAudit.Template.Sections.Count));
 
-            // An audit of this account's own, with an answer, is deleted with its answers.
-            var own = Host.Run(() =>
+            // An audit of this account's own, with an answer, is deleted with its answers, and so
+            // is one whose template row is gone.
+            var own = Host.Run(() => new[] { 201, 999 }.Select(templateId =>
             {
-                var a = new audit { AccountId = "ACME", TemplateId = 201, Status = AuditStatus.Incomplete };
+                var a = new audit { AccountId = "ACME", TemplateId = templateId, Status = AuditStatus.Incomplete };
                 a.Save();
                 new answered_question { AuditId = a.id, QuestionId = "S201-1-Q1", Answer = "2" }.Save();
-                return a;
-            });
+                return a.id;
+            }).ToArray());
             Driver.Click("Dashboard");
             page = Support.Page<Dashboard>();
-            Host.WaitFor(() => page.model.IncompleteCount == 1, "own audit listed");
-            Host.Answers.Enqueue("Delete Audit");
-            Host.Answers.Enqueue("Yes");
-            Driver.Select("ListView", 0, 1);
-            Host.WaitFor(() => AppSettings.Database.Table<audit>().Count(a => a.id == own.id) == 0, "deleted");
-            Assert.Equal(0, Host.Run(() => AppSettings.Database.Table<answered_question>().Count(q => q.AuditId == own.id)));
+            Host.WaitFor(() => page.model.IncompleteCount == 2, "own audits listed");
+            for (int left = 1; left >= 0; left--)
+            {
+                Host.Answers.Enqueue("Delete Audit");
+                Host.Answers.Enqueue("Yes");
+                Driver.Select("ListView", 0, 1);
+                Host.WaitFor(() => AppSettings.Database.Table<audit>().Count(a => own.Contains(a.id)) == left, "deleted");
+            }
+            Assert.Equal(0, Host.Run(() => AppSettings.Database.Table<answered_question>().Count(q => own.Contains(q.AuditId))));
         }
 
         static template[] Listed(Templates page) => Host.Run(() => page.model.Templates.ToArray());
@@ -193,6 +197,8 @@ namespace WelneVik.Tests
             Assert.False(rows.Single(t => t.TemplateId == 101).HasUpdate);
             Assert.True(rows.Single(t => t.TemplateId == 102).Downloaded);
             Assert.Equal(102, Listed(page).Single(t => t.MasterId == 100).TemplateId);
+            // The N/A entry that Load adds is never stored as an answer.
+            Assert.Equal(0, Host.Run(() => AppSettings.Database.Table<answer>().Count(a => a.AnswerValue <= int.MinValue + 1)));
 
             Host.Answers.Enqueue("Remove Template from Device");
             Driver.Select("ListView", 1);

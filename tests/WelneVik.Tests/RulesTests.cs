@@ -55,6 +55,17 @@ namespace WelneVik.Tests
         };
 
         [Fact]
+        public void RowsAreEqualOnlyAsTheSameStoredRowOrTheSameUnsavedOne()
+        {
+            var unsaved = new answer();
+            Assert.False(unsaved.Equals(null));
+            Assert.False(unsaved.Equals("N/A"));
+            Assert.False(unsaved.Equals(new answer()));
+            Assert.True(unsaved.Equals(unsaved));
+            Assert.True(new answer { id = 3 }.Equals(new answer { id = 3 }));
+        }
+
+        [Fact]
         public void CalculateScoreWeightsSectionsLeavesOutNAAndPicksBands()
         {
             Database();

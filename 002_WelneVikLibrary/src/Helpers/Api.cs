@@ -384,6 +384,7 @@ namespace WelneVik.Library.Helpers
                 result.status = MResultStatus.NOCONNECTION;
             }
 
+            client.Dispose();
             return result;
         }
 
@@ -428,6 +429,7 @@ namespace WelneVik.Library.Helpers
                 result.data = ex.Message;
                 result.status = MResultStatus.NOCONNECTION;
             }
+            client.Dispose();
             return result;
         }
 
@@ -450,6 +452,7 @@ namespace WelneVik.Library.Helpers
                 result.status = MResultStatus.ERROR;
             }
 
+            client.Dispose();
             return result;
         }
 
@@ -481,6 +484,7 @@ namespace WelneVik.Library.Helpers
                 result.data = ex.Message;
                 result.status = MResultStatus.ERROR;
             }
+            client.Dispose();
             return result;
         }
     }

@@ -89,7 +89,12 @@ namespace WelneVik.Library.Models
                     ActionAssignedElsewhere = value;
 
                     if (PropertyChanged != null)
+                    {
                         PropertyChanged(this, new PropertyChangedEventArgs("ActionIsAssignedElsehwere"));
+                        PropertyChanged(this, new PropertyChangedEventArgs("ShowActions"));
+                        PropertyChanged(this, new PropertyChangedEventArgs("ShowExpand"));
+                        PropertyChanged(this, new PropertyChangedEventArgs("AttachmentImage"));
+                    }
                 }
             }
 

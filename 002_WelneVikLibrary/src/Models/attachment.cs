@@ -39,9 +39,10 @@ namespace WelneVik.Library.Models
         /// </summary>
         public void GetBase64()
         {
+            FileStream imageFile = null;
             try
             {
-                FileStream imageFile = new FileStream(this.Url, FileMode.Open, FileAccess.Read);
+                imageFile = new FileStream(this.Url, FileMode.Open, FileAccess.Read);
 
                 byte[] imageData = new byte[imageFile.Length];
 
@@ -55,6 +56,7 @@ namespace WelneVik.Library.Models
             }
             catch
             {
+                imageFile?.Close();
                 this.AttachmentFile = "";
             }
         }

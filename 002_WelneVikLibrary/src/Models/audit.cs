@@ -267,9 +267,8 @@ namespace WelneVik.Library.Models {
 
             Questions = new List<answered_question>(AppSettings.Database.Table<answered_question>().Where(e => e.AuditId == id));
             foreach (answered_question question in Questions) {
-                // If no template row was found, Template is null at this point and reading its
-                // answers throws.
-                question.Load(Template.Answers);
+                // With no template row there are no possible answers, but the children still load.
+                question.Load(Template != null ? Template.Answers : new List<answer>());
             }
 
             AttachmentCount = Questions.Sum(e => e.Attachments.Count);
@@ -352,10 +351,10 @@ namespace WelneVik.Library.Models {
                     }
 
                     if (AppSettings.Configuration.DisplayAverageScoreInstead) {
-                        // This is the mean answer value per answered question; with zero answered
-                        // questions it divides by zero, giving NaN. With weighting on, the sum
-                        // includes the weighting.
-                        Template.DisplayScore = string.Format("{0:0.00}", Template.Sections.Sum(e => e.ActualScore)/Template.Sections.Sum(e=>e.TotalNonNAQuestions));
+                        // This is the mean answer value per answered question, 0 with none
+                        // answered. With weighting on, the sum includes the weighting.
+                        int answered = Template.Sections.Sum(e => e.TotalNonNAQuestions);
+                        Template.DisplayScore = string.Format("{0:0.00}", answered > 0 ? Template.Sections.Sum(e => e.ActualScore)/answered : 0);
                     } else {
                         // ActualScore is on a 0..100 scale and P2 multiplies by 100, hence the
                         // division.

@@ -61,10 +61,11 @@ namespace WelneVik.Library.Models {
         }
 
         public override bool Equals(object obj) {
-            // Throws when obj is null or of another type. Rows that are not yet inserted all have
-            // id 0, so they compare equal to each other.
-            base_database_model model = (base_database_model)obj;
-            return (id == model.id);
+            // Null or another type is not equal. Rows that are not yet inserted all have id 0, so
+            // such a row equals only itself.
+            base_database_model model = obj as base_database_model;
+            if (model == null || model.GetType() != GetType()) return false;
+            return id == 0 ? ReferenceEquals(this, model) : (id == model.id);
         }
     }
 }

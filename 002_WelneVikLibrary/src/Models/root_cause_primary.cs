@@ -33,13 +33,13 @@ namespace WelneVik.Library.Models {
         }
 
         /// <summary>
-        /// Matches on RootCauseId, not on the row id; throws for null or other types. GetHashCode
-        /// is not overridden.
+        /// Matches on RootCauseId, not on the row id; null or another type is not equal.
+        /// GetHashCode is not overridden.
         /// </summary>
         public override bool Equals(object obj) {
-            var item = (root_cause_primary)obj;
+            var item = obj as root_cause_primary;
 
-            return RootCauseId == item.RootCauseId;
+            return item != null && RootCauseId == item.RootCauseId;
         }
 
     }

@@ -16,12 +16,12 @@ namespace WelneVik.Library.Models {
         }
 
         /// <summary>
-        /// Matches on RootCauseId; throws for null or other types.
+        /// Matches on RootCauseId; null or another type is not equal.
         /// </summary>
         public override bool Equals(object obj) {
-            var item = (root_cause_secondary)obj;
+            var item = obj as root_cause_secondary;
 
-            return RootCauseId == item.RootCauseId;
+            return item != null && RootCauseId == item.RootCauseId;
         }
     }
 }

@@ -17,8 +17,8 @@ namespace WelneVik.Library.Models {
         [Ignore]
         public bool IsLockout {
             get {
-                // Lockout has no default in the constructor, so a null value throws.
-                return (Lockout.ToUpper() == "Y");
+                // A missing (null) Lockout counts as not locked.
+                return ((Lockout ?? "").ToUpper() == "Y");
             }
         }
 

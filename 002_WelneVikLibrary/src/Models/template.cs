@@ -214,9 +214,8 @@ namespace WelneVik.Library.Models
         public void Save()
         {
             base.Save();
-            // After Load, Answers also holds the synthetic N/A entry, so saving then writes that
-            // entry as a row too.
-            foreach (var a in Answers)
+            // After Load, Answers also holds the synthetic N/A entry, which is not stored.
+            foreach (var a in Answers.Where(e => e.AnswerValue > Int32.MinValue + 1))
             {
                 a.TemplateId = TemplateId;
                 a.Save();
@@ -258,6 +257,7 @@ namespace WelneVik.Library.Models
             base.Save();
             if (PropertyChanged != null)
             {
+                PropertyChanged(this, new PropertyChangedEventArgs("HasDownloaded"));
                 PropertyChanged(this, new PropertyChangedEventArgs("DownloadImage"));
             }
         }
