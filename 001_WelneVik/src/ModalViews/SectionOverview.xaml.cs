@@ -13,13 +13,12 @@ namespace WelneVik.ModalViews
     public partial class SectionOverview : ContentView
     {
         /// <summary>
-        /// Lbl1 to Lbl3 are exposed through these public fields so code outside the view can reach
-        /// the header labels; they stay null until the constructor copies them after
-        /// InitializeComponent.
+        /// The header labels are exposed through these public fields so code outside the view can
+        /// reach them; they stay null until the constructor copies them after InitializeComponent.
         /// </summary>
-        public Label Label1;
-        public Label Label2;
-        public Label Label3;
+        public Label SectionTitleLabel;
+        public Label SeparatorLabel;
+        public Label SectionStatusLabel;
         section CurrentSection;
 
         public SectionOverview (section S)
@@ -28,9 +27,9 @@ namespace WelneVik.ModalViews
             InitializeComponent ();
             BindingContext = CurrentSection;
 
-            Label1 = Lbl1;
-            Label2 = Lbl2;
-            Label3 = Lbl3;
+            SectionTitleLabel = SectionTitleLbl;
+            SeparatorLabel = SeparatorLbl;
+            SectionStatusLabel = SectionStatusLbl;
 
             var qNumber = 1;
             foreach (question Q in CurrentSection.Questions)

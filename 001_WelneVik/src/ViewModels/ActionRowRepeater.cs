@@ -29,7 +29,7 @@ namespace WelneVik.ViewModels
         /// </summary>
         public static readonly BindableProperty QuestionProperty =
             BindableProperty.Create(
-                propertyName: "question",
+                propertyName: "Question",
                 returnType: typeof(question),
                 declaringType: typeof(ActionRowRepeater),
                 defaultBindingMode: BindingMode.OneWay);
@@ -42,7 +42,7 @@ namespace WelneVik.ViewModels
 
         /// <summary>
         /// Read only while rows are built, so it must be set before ItemSource to take effect; it
-        /// selects ActionRow2 with the "Processing" badge.
+        /// selects ProcessingActionRow with the "Processing" badge.
         /// </summary>
         public bool ShowProcessing { get; set; }
 
@@ -77,7 +77,7 @@ namespace WelneVik.ViewModels
                     action ac = (action)item;
                     if (((ActionRowRepeater)bindable).ShowProcessing)
                     {
-                        ((ActionRowRepeater)bindable).Children.Add(new ActionRow2(ac.ActionText, "Action " + acCount + " (Due Date: " + ac.ActionDue.ToString("dd/MM/yyyy") + "):", "actions", item, ((ActionRowRepeater)bindable).Question));
+                        ((ActionRowRepeater)bindable).Children.Add(new ProcessingActionRow(ac.ActionText, "Action " + acCount + " (Due Date: " + ac.ActionDue.ToString("dd/MM/yyyy") + "):", "actions", item, ((ActionRowRepeater)bindable).Question));
                     }
                     else 
                     {

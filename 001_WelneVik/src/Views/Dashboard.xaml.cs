@@ -131,11 +131,11 @@ namespace WelneVik.Views
                             {
                                 // Only "Go to Report" opens the Overview page. Start and Continue
                                 // both open CreateAudit.
-                                LoadAuditAsync(A, true);
+                                LoadAudit(A, true);
                             }
                             else
                             {
-                                LoadAuditAsync(A);
+                                LoadAudit(A);
                             }
                         }
                         else
@@ -369,7 +369,7 @@ namespace WelneVik.Views
 
                         // After a download the audit always opens in CreateAudit, even when the
                         // user chose "Go to Report".
-                        LoadAuditAsync(audit);
+                        LoadAudit(audit);
                     }
                     else
                     if (result.status == MResultStatus.UNAUTHORISED)
@@ -400,7 +400,7 @@ namespace WelneVik.Views
             }
         }
 
-        void LoadAuditAsync(audit A, bool goto_report = false)
+        void LoadAudit(audit A, bool goto_report = false)
         {
             A.LoadForEdit();
 

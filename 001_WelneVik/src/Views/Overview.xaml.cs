@@ -134,21 +134,21 @@ namespace WelneVik.Views
                                     if (att.Uploaded == 0)
                                     {
 
-                                        Library.Models.Transfers.SubmitImageModel model = new Library.Models.Transfers.SubmitImageModel();
-                                        model.AuditRef = audit.AuditRef;
-                                        model.QuestionId = Q.QuestionId;
-                                        model.AttachmentTitle = att.AttachmentTitle;
-                                        model.AttachmentType = ".jpg";
+                                        Library.Models.Transfers.SubmitImageModel image = new Library.Models.Transfers.SubmitImageModel();
+                                        image.AuditRef = audit.AuditRef;
+                                        image.QuestionId = Q.QuestionId;
+                                        image.AttachmentTitle = att.AttachmentTitle;
+                                        image.AttachmentType = ".jpg";
 
                                         byte[] imgbytes = Convert.FromBase64String(att.AttachmentFile);
                                         // Images are sent resized to 1024 by 768 and always
                                         // labelled ".jpg", whatever their stored form.
                                         imgbytes = DependencyService.Get<Controls.IMediaService>().ResizeImage(imgbytes, 1024, 768);
-                                        model.AttachmentFile = Convert.ToBase64String(imgbytes);
+                                        image.AttachmentFile = Convert.ToBase64String(imgbytes);
 
-                                        MResult resultat = await Api.SubmitImage(model); //Send the image
+                                        MResult imageResult = await Api.SubmitImage(image); //Send the image
 
-                                        if (resultat.status == MResultStatus.SUCCESS)
+                                        if (imageResult.status == MResultStatus.SUCCESS)
                                         {
                                             att.Uploaded = 1;
                                             att.Save();

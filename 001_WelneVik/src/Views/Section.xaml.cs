@@ -336,11 +336,11 @@ namespace WelneVik.Views
             List<string> png = new List<string> { "89", "50", "4E", "47", "0D", "0A", "1A", "0A" };
             List<List<string>> imgTypes = new List<List<string>> { jpg, bmp, gif, png };
 
-            List<List<string>> imgTypes1 = new List<List<string>> { jpg };
+            List<List<string>> jpgTypes = new List<List<string>> { jpg };
 
-            List<List<string>> imgTypes2 = new List<List<string>> { png };
-            List<List<string>> imgTypes3 = new List<List<string>> { bmp };
-            List<List<string>> imgTypes4 = new List<List<string>> { gif };
+            List<List<string>> pngTypes = new List<List<string>> { png };
+            List<List<string>> bmpTypes = new List<List<string>> { bmp };
+            List<List<string>> gifTypes = new List<List<string>> { gif };
 
 
             List<string> bytesIterated = new List<string>();
@@ -358,19 +358,19 @@ namespace WelneVik.Views
                 {
                     // Tested in the order jpg, png, gif, bmp; with a set match, the first listed
                     // type that fits wins.
-                    if (imgTypes1.Any(img => !img.Except(bytesIterated).Any()))
+                    if (jpgTypes.Any(img => !img.Except(bytesIterated).Any()))
                     {
                         return ".jpg";
                     }
-                    else if (imgTypes2.Any(img => !img.Except(bytesIterated).Any()))
+                    else if (pngTypes.Any(img => !img.Except(bytesIterated).Any()))
                     {
                         return ".png";
                     }
-                    else if (imgTypes4.Any(img => !img.Except(bytesIterated).Any()))
+                    else if (gifTypes.Any(img => !img.Except(bytesIterated).Any()))
                     {
                         return ".gif";
                     }
-                    else if (imgTypes3.Any(img => !img.Except(bytesIterated).Any()))
+                    else if (bmpTypes.Any(img => !img.Except(bytesIterated).Any()))
                     {
                         return ".bmp";
                     }

@@ -180,23 +180,23 @@ namespace WelneVik.Views {
                     }
 
                     List<template> res = (List<template>)result.data;
-                    foreach (template experience in res) {
-                        template localExperience = AppSettings.Database.Table<template>().Where(e => e.TemplateId == experience.TemplateId).FirstOrDefault();
-                        if (localExperience == null) {
-                            List<template> all = AppSettings.Database.Table<template>().Where(e => e.MasterId == experience.MasterId).ToList();
+                    foreach (template serverTemplate in res) {
+                        template localTemplate = AppSettings.Database.Table<template>().Where(e => e.TemplateId == serverTemplate.TemplateId).FirstOrDefault();
+                        if (localTemplate == null) {
+                            List<template> all = AppSettings.Database.Table<template>().Where(e => e.MasterId == serverTemplate.MasterId).ToList();
                             // Takes the last row returned for this MasterId, with no explicit
                             // ordering, and treats it as the current local version.
                             template highest = all.LastOrDefault();
                             // Only a higher server TemplateId counts as a newer version. With an
                             // equal or lower id, or no local row for the master, the server copy
                             // is saved as a new, not-downloaded entry.
-                            if ((highest != null) && (experience.TemplateId > highest.TemplateId)) {
+                            if ((highest != null) && (serverTemplate.TemplateId > highest.TemplateId)) {
                                 // A downloaded older version is kept and flagged, so the user can
                                 // still use it until they accept the update. Its own link is
                                 // restored, since all links were deleted above.
                                 if (highest.Downloaded == true) {
                                     highest.HasUpdate = true;
-                                    highest.UpdateTemplateId = experience.TemplateId;
+                                    highest.UpdateTemplateId = serverTemplate.TemplateId;
                                     highest.Save();
 
                                     account_template_link nLink = new account_template_link();
@@ -208,21 +208,21 @@ namespace WelneVik.Views {
                                     // An older version that was never downloaded has nothing worth
                                     // keeping, so it is replaced outright by the newer listing.
                                     highest.Delete();
-                                    experience.Downloaded = false;
-                                    experience.HasUpdate = false;
-                                    experience.Save();
+                                    serverTemplate.Downloaded = false;
+                                    serverTemplate.HasUpdate = false;
+                                    serverTemplate.Save();
                                 }
                             }
                             else {
-                                experience.Downloaded = false;
-                                experience.Save();
+                                serverTemplate.Downloaded = false;
+                                serverTemplate.Save();
                             }
                         }
                         // Runs for every server template, including ones already stored locally,
                         // so each one returned is linked to the current account again.
                         account_template_link link = new account_template_link();
                         link.AccountId = AppSettings.Configuration.AccountId;
-                        link.TemplateId = experience.TemplateId;
+                        link.TemplateId = serverTemplate.TemplateId;
                         link.Save();
                     }
 
@@ -240,7 +240,7 @@ namespace WelneVik.Views {
                     Application.Current.MainPage = new LoginUsername();
                     return;
                 }
-                else if ((int)result.status == -100)
+                else if (result.status == MResultStatus.NOCONNECTION)
                 {
                     this.model.StatusMessage = "You are currently working offline. unable to connect to Telvotro.";
                 }
@@ -286,24 +286,24 @@ namespace WelneVik.Views {
                     var result = await Api.GetTemplate(templateId);
                     if (result.status == MResultStatus.SUCCESS)
                     {
-                        template bm = (template)result.data;
+                        template downloadedTemplate = (template)result.data;
 
                         // A plain download overwrites the placeholder row by reusing its id. An
                         // update uses id 0 so it is stored as a new row, and the old version stays
                         // until it is removed.
                         if (!template.HasUpdate)
                         {
-                            bm.id = template.id;
+                            downloadedTemplate.id = template.id;
                         }
                         else
                         {
-                            bm.id = 0;
+                            downloadedTemplate.id = 0;
                         }
                         // Carries the local MasterId forward so RefreshList's grouping treats the
                         // new row as the same checklist.
-                        bm.MasterId = template.MasterId;
-                        bm.HasDownloaded = true;
-                        bm.Save();
+                        downloadedTemplate.MasterId = template.MasterId;
+                        downloadedTemplate.HasDownloaded = true;
+                        downloadedTemplate.Save();
 
                         // Update the list.
                         this.RefreshList();
@@ -329,7 +329,7 @@ namespace WelneVik.Views {
                         Application.Current.MainPage = new LoginUsername();
                         return;
                     }
-                    else if ((int)result.status == -100)
+                    else if (result.status == MResultStatus.NOCONNECTION)
                     {
                         this.model.StatusMessage = "You are currently working offline. unable to connect to Telvotro.";
                     }
@@ -350,7 +350,7 @@ namespace WelneVik.Views {
             }
         }
 
-        void DownloadTapAsync(object sender, EventArgs e) {
+        void DownloadTap(object sender, EventArgs e) {
             ObjectButton button = (ObjectButton)sender;
             template obj = (template)button.Object;
 

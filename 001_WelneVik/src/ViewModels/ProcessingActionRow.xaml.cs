@@ -6,7 +6,7 @@ using WelneVik.Controls;
 
 namespace WelneVik.ViewModels
 {
-    public partial class ActionRow2 : ContentView
+    public partial class ProcessingActionRow : ContentView
     {
         /// <summary>
         /// Held as object so a tap can pick the editor by runtime type; only root_cause and action
@@ -15,7 +15,7 @@ namespace WelneVik.ViewModels
         private object Item;
         private question Question;
 
-        public ActionRow2(string Text, string Title, string Image, object item, question Q)
+        public ProcessingActionRow(string Text, string Title, string Image, object item, question Q)
         {
             InitializeComponent();
 
