@@ -35,7 +35,7 @@ namespace WelneVik.Views
             {
                 // Compares by reference, so assigning the same instance again raises no change
                 // event, and an equal but distinct object still does.
-                if ((object)_CurrentObservation != (object)value)
+                if (_CurrentObservation != value)
                 {
                     _CurrentObservation = value;
                     if (PropertyChanged != null)

@@ -40,7 +40,6 @@ namespace WelneVik.Library.Helpers
         /// </summary>
         public static async Task<MResult> CheckUsernameAsync(checkusername username)
         {
-            HttpClient client = GetClient();
             try
             {
                 DataContractJsonSerializer cu_value = new DataContractJsonSerializer(typeof(checkusername));
@@ -75,7 +74,6 @@ namespace WelneVik.Library.Helpers
 
         public static async Task<MResult> CheckPasswordAsync(checkpassword password)
         {
-            HttpClient client = GetClient();
             try
             {
                 DataContractJsonSerializer cu_value = new DataContractJsonSerializer(typeof(checkpassword));
@@ -106,7 +104,6 @@ namespace WelneVik.Library.Helpers
 
         public static async Task<MResult> CheckMemInfoAsync(checkmeminfo meminfo)
         {
-            HttpClient client = GetClient();
             try
             {
                 DataContractJsonSerializer cu_value = new DataContractJsonSerializer(typeof(checkmeminfo));
@@ -140,7 +137,6 @@ namespace WelneVik.Library.Helpers
         /// </summary>
         public static async Task<MResult> GetSettings()
         {
-            HttpClient client = GetClient();
             try
             {
                 MResult result = await Api.DoGetAsync("syncAppSettings");
@@ -164,7 +160,6 @@ namespace WelneVik.Library.Helpers
 
         public static async Task<MResult> GetTemplates()
         {
-            HttpClient client = GetClient();
             try
             {
                 MResult result = await Api.DoGetAsync("gettemplatelist");
@@ -190,7 +185,6 @@ namespace WelneVik.Library.Helpers
 
         public static async Task<MResult> GetPlannedAudits()
         {
-            HttpClient client = GetClient();
             try
             {
                 MResult result = await Api.DoGetAsync("getplannedaudits");
@@ -217,7 +211,6 @@ namespace WelneVik.Library.Helpers
 
         public static async Task<MResult> GetTemplate(int id)
         {
-            HttpClient client = GetClient();
             try
             {
                 // The id is put into the path, e.g. 42 gives "gettemplate/42".
@@ -242,7 +235,6 @@ namespace WelneVik.Library.Helpers
 
         public static async Task<MResult> SubmitAudit(audit Audit)
         {
-            HttpClient client = GetClient();
             try
             {
                 // serialise request
@@ -279,7 +271,6 @@ namespace WelneVik.Library.Helpers
         /// </summary>
         public static async Task<MResult> SubmitImage(SubmitImageModel model)
         {
-            HttpClient client = GetClient();
             try
             {
                 var ser = new DataContractJsonSerializer(typeof(SubmitImageModel));

@@ -361,11 +361,11 @@ namespace WelneVik.Library.Models
 
             if (CurrentAnswer != null)
             {
-                // Answer values Int32.MinValue and -2147483647 are rewritten to "N". No match
-                // gives "X". Either way the Answer text no longer equals an AnswerValue.
+                // Answer values Int32.MinValue and Int32.MinValue + 1 are rewritten to "N". No
+                // match gives "X". Either way the Answer text no longer equals an AnswerValue.
                 if (CurrentAnswer.AnswerValue == Int32.MinValue)
                     Answer = "N";
-                else if(CurrentAnswer.AnswerValue == -2147483647)
+                else if(CurrentAnswer.AnswerValue == Int32.MinValue + 1)
                     Answer = "N";
             }
             else

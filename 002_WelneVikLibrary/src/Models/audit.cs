@@ -79,7 +79,7 @@ namespace WelneVik.Library.Models {
                     DateTime a_due;
 
                     if (DateTime.TryParse(AuditDueDate, out a_due)) {
-                        return ((DateTime)a_due).ToString("dd/MM/yyyy");
+                        return a_due.ToString("dd/MM/yyyy");
                     }
                 }
                 return "";
@@ -96,12 +96,12 @@ namespace WelneVik.Library.Models {
                 if (!string.IsNullOrEmpty(AuditDueDate)) {
                     DateTime a_due;
                     if (DateTime.TryParse(AuditDueDate, out a_due)) {
-                        if (DateTime.Now > ((DateTime)a_due)) {
+                        if (DateTime.Now > a_due) {
                             return "#c00c00";
                         }
                         // Reached only when the date is not yet past, so this branch covers now up
                         // to 30 days ahead; a date 10 days out is amber, one 45 days out is black.
-                        if (DateTime.Now.AddDays(30) > ((DateTime)a_due)) {
+                        if (DateTime.Now.AddDays(30) > a_due) {
                             return "#ffa500";
                         }
                     }
@@ -120,12 +120,12 @@ namespace WelneVik.Library.Models {
                     DateTime a_due;
                     if (DateTime.TryParse(AuditDueDate, out a_due)) {
 
-                        if (DateTime.Now > ((DateTime)a_due)) {
+                        if (DateTime.Now > a_due) {
 
                             return "red_audit";
                         }
 
-                        if (DateTime.Now.AddDays(30) > ((DateTime)a_due)) {
+                        if (DateTime.Now.AddDays(30) > a_due) {
                             return "yellow_audit";
                         }
                         

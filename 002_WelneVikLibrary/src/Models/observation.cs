@@ -20,7 +20,7 @@ namespace WelneVik.Library.Models {
                     DateTime a_due;
 
                     if (DateTime.TryParse(ActionDueDate, out a_due)) {
-                        return ((DateTime)a_due).ToString("dd/MM/yyyy");
+                        return a_due.ToString("dd/MM/yyyy");
                     }
                 }
                 // Shows N/A when the due date is missing or cannot be parsed.
