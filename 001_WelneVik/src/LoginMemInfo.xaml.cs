@@ -38,7 +38,7 @@ namespace WelneVik
                 return;
             }
 
-            // Only Success and LostConnection get their own handling; any other status shows the
+            // Only SUCCESS and NOCONNECTION get their own handling; any other status shows the
             // server's data as the error text, so data must not be null then.
             MResult loginResult = await UserManager.CheckMemInfo(model.MemInfo);
             switch (loginResult.status)

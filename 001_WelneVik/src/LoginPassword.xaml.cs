@@ -49,7 +49,7 @@ namespace WelneVik
                     model.ErrorMessage = "Connection Error";
                     break;
                 default:
-                    // Any status other than Success or ConnectionError shows res.data as text, so
+                    // Any status other than SUCCESS or NOCONNECTION shows res.data as text, so
                     // it must be non-null.
                     model.ErrorMessage = res.data.ToString();
                     break;

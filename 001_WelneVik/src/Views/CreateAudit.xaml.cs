@@ -111,10 +111,10 @@ namespace WelneVik.Views
                 CurrentAudit.AuditDescription = "";
             }
 
-            // Set the status to opened.
+            // Set the status to Incomplete.
             CurrentAudit.Status = AuditStatus.Incomplete;
-            // Saved after the status is set to opened, so the stored audit already carries that
-            // status before the open_audit message is sent and the first section (index 0) is
+            // Saved after the status is set to Incomplete, so the stored audit already carries
+            // that status before the open_audit message is sent and the first section (index 0) is
             // pushed.
             CurrentAudit.Save(false);
 

@@ -43,7 +43,7 @@ namespace WelneVik.Views
                 model.ShowScore = true;
             }
 
-            // Opening the overview of an uploadable audit marks it Completed and saves it
+            // Opening the overview of an uploadable audit marks it Unsubmitted and saves it
             // immediately, without waiting for an upload.
             if (this.model.CurrentAudit.CanUpload)
             {
@@ -206,7 +206,7 @@ namespace WelneVik.Views
                     //General error
                     await DisplayAlert("Error", "There has been a problem uploading this audit. This may be due to lack of internet connectivity. Please try again later.", "OK");
                     model.IsUploading = false;
-                    // On a general failure the audit stays Completed and saved, so it is still
+                    // On a general failure the audit stays Unsubmitted and saved, so it is still
                     // offered for upload.
                     audit.Status = AuditStatus.Unsubmitted;
                     audit.Save(false);

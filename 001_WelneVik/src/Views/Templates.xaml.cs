@@ -343,7 +343,7 @@ namespace WelneVik.Views {
                         this.model.StatusMessage = ex.Message;
                 }
 
-                // Runs after any status other than NotAuthenticated, including errors caught
+                // Runs after any status other than UNAUTHORISED, including errors caught
                 // above, so the overlay is always hidden except when the page is replaced by the
                 // login page.
                 this.model.IsDownloading = false;

@@ -38,8 +38,7 @@ namespace WelneVik.Library.Models {
                 return _Primary;
             }
             set {
-                // This uses the overridden Equals, so assigning a null value while a primary is
-                // set throws inside that override.
+                // This uses the overridden Equals, which matches on RootCauseId.
                 if (_Primary != value) {
                     // Secondary is cleared only when replacing an existing primary, so the first
                     // assignment after a load keeps the stored RootCauseSecondary.
@@ -72,8 +71,6 @@ namespace WelneVik.Library.Models {
                 return _Secondary;
             }
             set {
-                // Equals throws for null, so setting Secondary to null while one is set throws
-                // here, including when Primary changes.
                 if (_Secondary != value) {
                     _Secondary = value;
                     if(_Secondary != null) {
