@@ -12,7 +12,7 @@ using Xunit;
 
 namespace WelneVik.Tests
 {
-    /// <summary>J14-J20 and J24: carrying out an audit, and the menu.</summary>
+    /// <summary>Carrying out an audit, and the menu.</summary>
     public class AuditTests
     {
         /// <summary>Signs in, downloads the weighted safety template and starts an audit with it.</summary>

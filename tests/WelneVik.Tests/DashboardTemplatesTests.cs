@@ -10,7 +10,7 @@ using Xunit;
 
 namespace WelneVik.Tests
 {
-    /// <summary>J8-J13: dashboard, planned audits, templates.</summary>
+    /// <summary>Dashboard, planned audits, templates.</summary>
     public class DashboardTemplatesTests
     {
         static string[] Groups(Dashboard page) => Host.Run(() => page.model.Items.Select(g => g.Heading + ":" + g.Count).ToArray());

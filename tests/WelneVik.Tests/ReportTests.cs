@@ -11,7 +11,7 @@ using Xunit;
 
 namespace WelneVik.Tests
 {
-    /// <summary>J21-J23: report overview, upload, after upload.</summary>
+    /// <summary>Report overview, upload, after upload.</summary>
     public class ReportTests
     {
         static void AnswerAll(params int[] choices)
@@ -101,7 +101,7 @@ namespace WelneVik.Tests
             Assert.Equal(0, Host.Run(() => AppSettings.Database.Table<audit>().Count(a => !a.planned)));
             Assert.Equal(0, Host.Run(() => AppSettings.Database.Table<attachment>().Count()));
 
-            // J23: the portal button hands the address to the device and shows the dashboard.
+            // The portal button hands the address to the device and shows the dashboard.
             Driver.Click("Button#1");
             Support.Page<Dashboard>();
             Assert.Contains(Host.OpenedUris, u => u.Host == "www.auditportal.example");
@@ -111,7 +111,7 @@ namespace WelneVik.Tests
         public void FailedUploadKeepsTheAuditAndAnExpiredSessionSignsOut()
         {
             Report(3, 3, 3, 3);
-            // J10: an unsubmitted audit's report opens from the dashboard.
+            // An unsubmitted audit's report opens from the dashboard.
             Driver.Click("Dashboard");
             var dashboard = Support.Page<Dashboard>();
             Host.WaitFor(() => dashboard.model.UnsubmittedCount == 1 && !dashboard.model.IsRefreshing, "unsubmitted listed");

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace WelneVik.Tests
 {
-    /// <summary>The rules and error paths that the jobs rest on.</summary>
+    /// <summary>The rules and error paths that the pages rest on.</summary>
     public class RulesTests
     {
         static void Database()

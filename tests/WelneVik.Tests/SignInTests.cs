@@ -9,7 +9,7 @@ using Xunit;
 
 namespace WelneVik.Tests
 {
-    /// <summary>J2-J7: sign in, PIN, settings sync.</summary>
+    /// <summary>Sign in, PIN, settings sync.</summary>
     public class SignInTests
     {
         [Fact]

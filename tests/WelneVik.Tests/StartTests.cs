@@ -8,7 +8,7 @@ using Xunit;
 
 namespace WelneVik.Tests
 {
-    /// <summary>J1: the start picks the first page from the stored settings.</summary>
+    /// <summary>The start picks the first page from the stored settings.</summary>
     public class StartTests
     {
         static void Prepare(bool loggedIn, int pin)
