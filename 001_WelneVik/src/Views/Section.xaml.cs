@@ -238,10 +238,8 @@ namespace WelneVik.Views
                         }
                         else
                         {
-                            // Choosing neither option (dismissing the sheet) must clear both
-                            // flags, or later rebuilds stay suppressed and taps stay ignored.
-                            SavingImage = false;
-                            processing = false;
+                            // Choosing neither option (dismissing the sheet) ends here; the
+                            // finally block clears both flags.
                             return;
                         }
 
